@@ -13,7 +13,7 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
 	// play level methods
 	public void GotoIngame()
 	{
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.BUTTON);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BUTTON);
 		Singleton<ConfigData>.Get().m_scrLevelMenu.gameObject.SetActive(false);
 		Singleton<ConfigData>.Get().m_ingame.SetActive(true);
 
@@ -41,7 +41,7 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
 
     public void GotoMenuFromPlay() 
     {
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.POPUP);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BACK);
 		Singleton<ConfigData>.Get().m_scrPlay.gameObject.SetActive(false);
 		Singleton<ConfigData>.Get().m_scrLevelMenu.gameObject.SetActive(true);
         Singleton<Analytics>.Get().LogScreen(Analytics.screens_e.MAIN_MENU);
@@ -56,7 +56,7 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
 		// It only opens if that level is at or below the last unlocked one.
 		if(level-1 <= Singleton<SaveData>.Get().GetLastUnlockedLevel())
 		{
-            Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.BUTTON);
+            Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BUTTON);
 			Singleton<SaveData>.Get().m_selectedLevel = level-1;
 			// Both redo counters reset on every new level choice, so replay analytics count per
 			// level attempt.
@@ -72,7 +72,7 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
 
     public void GotoIngameFromReplay()
     {
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.BUTTON);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BUTTON);
         // Counts the retry before resuming play, so the analytics and exit log see the updated
         // value.
         Singleton<SaveData>.Get().m_redos++;
@@ -91,7 +91,7 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
 
     public void GotoExitFromReplay()
     {
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.POPUP);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BACK);
         Singleton<ConfigData>.Get().m_scrReplay.gameObject.SetActive(false);
         // The viewer is hidden before ExitGame runs, and ExitGame also turns off the viewer's
         // in-game object.
@@ -112,7 +112,7 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
 
     public void ExitGame(bool bFromReplay = false)
     {
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.BUTTON);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BUTTON);
         BallViewer.m_instance.m_ingame.SetActive(false);
         Singleton<ConfigData>.Get().m_scrLevelMenu.gameObject.SetActive(true);
         Singleton<ConfigData>.Get().m_scrFinish.gameObject.SetActive(false);
@@ -126,13 +126,13 @@ public class MenuFlowManager : Singleton<MenuFlowManager> {
     // shop
     public void GotoShop()
     {
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.BUTTON);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BUTTON);
         Singleton<ConfigData>.Get().m_scrShop.SetActive(true);
     }
 
     public void CloseShop()
     {
-        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent(SoundsManager.s_sound.POPUP);
+        Singleton<ConfigData>.Get().m_soundsMgr.SoundEvent((int)SoundsMgr.e_SoundEvents.CLICK_BACK);
         Singleton<ConfigData>.Get().m_scrShop.SetActive(false);
     }
 }

@@ -1,0 +1,4 @@
+public interface IEditorInitialized
+{
+	void EditorInitialize();
+}

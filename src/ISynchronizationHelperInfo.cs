@@ -1,0 +1,5 @@
+public interface ISynchronizationHelperInfo
+{
+    bool IsReturned();
+    bool ReturnedValue();
+}

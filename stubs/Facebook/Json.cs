@@ -1,0 +1,41 @@
+// Stands in for Facebook.MiniJSON (the Facebook SDK's JSON reader), over System.Text.Json.
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace Facebook.MiniJSON
+{
+    public static class Json
+    {
+        // Objects become Dictionary<string,object>, arrays List<object>, numbers long or double;
+        // text that is not JSON gives null.
+        public static object Deserialize(string json)
+        {
+            if (json == null) return null;
+            try
+            {
+                using (JsonDocument doc = JsonDocument.Parse(json)) return Convert(doc.RootElement);
+            }
+            catch (JsonException) { return null; }
+        }
+
+        static object Convert(JsonElement e)
+        {
+            switch (e.ValueKind)
+            {
+                case JsonValueKind.Object:
+                    var dict = new Dictionary<string, object>();
+                    foreach (JsonProperty p in e.EnumerateObject()) dict[p.Name] = Convert(p.Value);
+                    return dict;
+                case JsonValueKind.Array:
+                    var list = new List<object>();
+                    foreach (JsonElement item in e.EnumerateArray()) list.Add(Convert(item));
+                    return list;
+                case JsonValueKind.String: return e.GetString();
+                case JsonValueKind.Number: return e.TryGetInt64(out long l) ? (object)l : e.GetDouble();
+                case JsonValueKind.True: return true;
+                case JsonValueKind.False: return false;
+                default: return null;
+            }
+        }
+    }
+}
