@@ -80,6 +80,10 @@ public static class Program
         if (image != null) output.Append(" sprite=" + (image.sprite != null ? image.sprite.name : "none") + (image.fillAmount < 1 ? " fill=" + image.fillAmount.ToString("F2", CultureInfo.InvariantCulture) : ""));
         SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
         if (sprite != null) output.Append(" sprite=" + (sprite.sprite != null ? sprite.sprite.name : "none"));
+        MeshFilter filter = go.GetComponent<MeshFilter>();
+        if (filter != null && filter.sharedMesh != null) output.Append(" mesh=" + filter.sharedMesh.vertices.Length + " vertices");
+        AudioSource[] played = go.GetComponents<AudioSource>().Where(a => a.playCount > 0).ToArray();
+        if (played.Length > 0) output.Append(" sounds=" + played.Sum(a => a.playCount) + " (" + string.Join(", ", played.Select(a => a.lastPlayed.name + "@" + a.pitch.ToString("F2", CultureInfo.InvariantCulture)).Distinct()) + ")");
         Button button = go.GetComponent<Button>();
         if (button != null && !button.interactable) output.Append(" (locked)");
         output.Append(" at " + go.transform.position).Append('\n');

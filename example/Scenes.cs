@@ -105,7 +105,7 @@ public static class Scenes
         config.m_scrLevelMenu = menu;
         MainMenu mainMenu = menu.AddComponent<MainMenu>();
         Make("Notes", menu, 0, 0, typeof(NotesLauncher));
-        MenuPath path = Make("MenuPath", menu, 0, 0, typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<MenuPath>();
+        MenuPath path = Make("MenuPath", menu, 0, -450, typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<MenuPath>();
         GameObject buttons = Make("LevelButtons", menu, 0, -450);
         path.m_buttonsParent = buttons;
         mainMenu.m_buttons = buttons;
