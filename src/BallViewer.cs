@@ -210,9 +210,8 @@ public class BallViewer : MonoBehaviour
 		}
 		else
 		{
-			// Zero rather than -1, so the next hit is scored against the gap from time 0 instead
-			// of as a first hit.
-			m_fLastHitTime = 0;
+			// -1 marks the next hit as a first hit, as there is no previous hit to keep the rhythm of.
+			m_fLastHitTime = -1;
 
 			if(Singleton<SaveData>.Get().m_freeRedos <Singleton<ConfigData>.Get().m_levelsConf[Singleton<SaveData>.Get().m_selectedLevel].freeRedos)
 			{
@@ -250,7 +249,9 @@ public class BallViewer : MonoBehaviour
 				try
 				{
 					float fPoints = GetHitPoints(ballIndex);
-					Singleton<SaveData>.Get().m_levelPoints += (int)(fPoints*10);
+					// A ball that passed unplayed keeps the rhythm but scores nothing.
+					if (bOk)
+						Singleton<SaveData>.Get().m_levelPoints += (int)(fPoints*10);
 
 					Singleton<Hands>.Get().SetHit(Singleton<ConfigData>.Get().m_sequencer.m_balls[ballIndex].bRight);
 					t_ball.Init(this, bOk, m_activeBalls[ballIndex].transform.position, fPoints);

@@ -29,7 +29,7 @@ public class LimitedPool<T>
         if(obj is ILimitedPoolObj)
         {
             ILimitedPoolObj pooled = (ILimitedPoolObj)obj;
-            pooled.Pushed();
+            pooled.Popped();
         }
 
         return obj;

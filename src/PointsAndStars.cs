@@ -58,8 +58,8 @@ public class PointsAndStars : MonoBehaviour, IEditorInitialized {
     m_stars[0].transform.localEulerAngles = new Vector3(0,0,-35);
     m_stars[1].anchoredPosition = new Vector2(-53,64);
     m_stars[1].sizeDelta = new Vector2(45,45);
-    // Star 1 is tilted -35°, the same as star 0, unlike the mirrored tilt in the two-star case.
-    m_stars[1].transform.localEulerAngles = new Vector3(0,0,-35);
+    // Star 1 mirrors star 0, as in the two-star layout.
+    m_stars[1].transform.localEulerAngles = new Vector3(0,0,35);
     m_stars[2].anchoredPosition = new Vector2(0,79);
     m_stars[2].sizeDelta = new Vector2(55,56);
     m_stars[2].transform.localEulerAngles = new Vector3(0,0,0);

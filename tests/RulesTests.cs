@@ -25,6 +25,23 @@ public class RulesTests
         Assert.Equal("a b c a b", string.Join(" ", Enumerable.Range(0, 5).Select(i => pool.Pop())));
     }
 
+    class Pooled : ILimitedPoolObj
+    {
+        public string calls = "";
+        public void Pushed() { calls += "pushed "; }
+        public void Popped() { calls += "popped "; }
+    }
+
+    [Fact]
+    public void LimitedPoolTellsAnObjectWhenItIsPushedAndHandedOut()
+    {
+        LimitedPool<ILimitedPoolObj> pool = new LimitedPool<ILimitedPoolObj>();
+        Pooled pooled = new Pooled();
+        pool.Push(pooled);
+        pool.Pop();
+        Assert.Equal("pushed popped ", pooled.calls);
+    }
+
     [Fact]
     public void SynchronizationHelperReturnsTheLastOfTheExpectedResultsOrFailsOnTimeout()
     {

@@ -26,4 +26,20 @@ public static class Run
     }
 
     public static string Show(string name = null) { return Program.Show(name); }
+
+    public static Sequencer Sequencer { get { return Singleton<ConfigData>.Get().m_sequencer; } }
+
+    // Plays the running level as a player does: the side of the next ball, pressed just before its
+    // time (or the other side, when wrong says so), until the finish or replay screen shows.
+    public static void PlayLevel(System.Func<int, bool> wrong = null, int untilBall = int.MaxValue)
+    {
+        for (int frame = 0; frame < 60 * 120 && Engine.Find("Finish") == null && Engine.Find("Replay") == null && Sequencer.GetLastBallIndex() < untilBall; frame++)
+        {
+            int next = Sequencer.GetLastBallIndex() + 1;
+            if (next < Sequencer.m_balls.Count && Sequencer.m_balls[next].fTimeToPlay - Sequencer.m_fGameTime < 0.05f)
+                Type(Sequencer.m_balls[next].bRight != (wrong != null && wrong(next)) ? "right" : "left");
+            else
+                Engine.Frame();
+        }
+    }
 }
