@@ -65,7 +65,7 @@ public class AdsMgr : Singleton<AdsMgr>
             {
                 Singleton<SaveData>.Get().m_freeRedos = Math.Max(0, Singleton<SaveData>.Get().m_freeRedos - 1);
                           
-                Singleton<Analytics>.Get().LogRedo(false, Singleton<SaveData>.Get().m_redos, Singleton<SaveData>.Get().m_selectedLevel);
+                Singleton<Analytics>.Get().LogRedo(true, Singleton<SaveData>.Get().m_redos, Singleton<SaveData>.Get().m_selectedLevel);
 
                 Singleton<MenuFlowManager>.Get().GotoIngameFromReplay();
 

@@ -3,20 +3,10 @@ using Xunit;
 
 public class MenuTests
 {
-    // Saved progress of the first two levels, as a previous run left it.
-    static string PrefsWithProgress(float level0, float level1)
-    {
-        string prefs = Run.NewPrefs();
-        Run.Start(prefs);
-        PlayerPrefs.SetFloat("progress0", level0);
-        PlayerPrefs.SetFloat("progress1", level1);
-        return prefs;
-    }
-
     [Fact]
     public void StartShowsTheLevelMenuWithTheSavedProgress()
     {
-        Run.Start(PrefsWithProgress(0.95f, 0.5f));
+        Run.StartSaved(0, 0.95f, 0.5f);
         Run.Type("wait 2");
         string screen = Run.Show();
         Assert.Contains("button1 sprite=unlocked", screen);
@@ -35,7 +25,7 @@ public class MenuTests
     [Fact]
     public void ChoosingALevelOpensThePrePlayScreenAndBackReturnsToTheMenu()
     {
-        Run.Start(PrefsWithProgress(0.5f, 0));
+        Run.StartSaved(0, 0.5f);
         Run.Type("click button3");
         Assert.Null(Engine.Find("PrePlay"));
 

@@ -14,7 +14,7 @@ public class HZAd<TAd>
     public delegate void AdDisplayListener(string adState, string adTag);
     static AdDisplayListener s_listener;
     static HashSet<string> s_available = new HashSet<string>();
-    protected static string s_completeState;
+    public static int shownCount;
 
     public static void setDisplayListener(AdDisplayListener listener) { s_listener = listener; }
     public static bool isAvailable(string tag) { return s_available.Contains(tag); }
@@ -28,9 +28,11 @@ public class HZAd<TAd>
     public static void show(string tag)
     {
         if (!s_available.Remove(tag)) { Report("failed", tag); return; }
+        shownCount++;
+        UnityEngine.Debug.Log("Ads: " + typeof(TAd).Name + " shown (" + tag + ")");
         Report("show", tag);
         Report("hide", tag);
-        if (s_completeState != null) Report(s_completeState, tag);
+        if (typeof(TAd) == typeof(HZIncentivizedAd)) Report("incentivized_result_complete", tag);
     }
 
     static void Report(string state, string tag) { if (s_listener != null) s_listener(state, tag); }
@@ -38,7 +40,4 @@ public class HZAd<TAd>
 
 public class HZInterstitialAd : HZAd<HZInterstitialAd> { }
 
-public class HZIncentivizedAd : HZAd<HZIncentivizedAd>
-{
-    static HZIncentivizedAd() { s_completeState = "incentivized_result_complete"; }
-}
+public class HZIncentivizedAd : HZAd<HZIncentivizedAd> { }
