@@ -75,5 +75,24 @@ public class RulesTests
         online.EnqueAction(OnlineMgr.s_onlineAction.e_action.SYNC_USER);
         Assert.Equal("LOGIN SETSCORE:4:0.4 SETSCORE:3:0.7", string.Join(" ", online.m_actions.Select(a =>
             a.m_action == OnlineMgr.s_onlineAction.e_action.SETSCORE ? "SETSCORE:" + a.m_iParam1 + ":" + a.m_fParam2 : a.m_action.ToString())));
+
+        online.m_actions.Clear();
+        online.EnqueAction(OnlineMgr.s_onlineAction.e_action.GETSCORE, 0);
+        online.EnqueAction(OnlineMgr.s_onlineAction.e_action.GETSCORE, 2);
+        online.EnqueAction(OnlineMgr.s_onlineAction.e_action.DOWNLOAD_FB_PICTURES);
+        online.EnqueAction(OnlineMgr.s_onlineAction.e_action.GETSCORE, 5);
+        online.EnqueAction(OnlineMgr.s_onlineAction.e_action.DOWNLOAD_FB_PICTURES);
+        Assert.Equal("GETSCORE:0 GETSCORE:5 DOWNLOAD_FB_PICTURES:0", string.Join(" ", online.m_actions.Select(a => a.m_action + ":" + a.m_iParam1)));
+    }
+
+    [Fact]
+    public void FriendsListParsingToleratesAnEmptyListAndRejectsAnEntryWithoutAName()
+    {
+        var names = new System.Collections.Generic.Dictionary<string, string>();
+        Assert.True(FacebookMgr.DeserializeJSONFriends("{\"friends\":{\"data\":[]}}", names));
+        Assert.False(FacebookMgr.DeserializeJSONFriends("{\"friends\":{\"data\":[{\"id\":\"7\"}]}}", names));
+        Assert.Empty(names);
+        Assert.True(FacebookMgr.DeserializeFriendsListResponse("{\"id\":\"7\",\"first_name\":\"Ann\"}", names));
+        Assert.Equal("Ann", names["7"]);
     }
 }

@@ -27,8 +27,12 @@ public static class FB
     public const string DefaultUserId = "1376855645974117";
     static Dictionary<string, object> s_users; // id -> { first_name, friends: [ids] }
 
-    public static bool IsInitialized { get; private set; }
-    public static bool IsLoggedIn { get; private set; }
+    // The SDK lives on an object of the scene, as the plug-in does, so each start of the program
+    // begins uninitialized and logged out.
+    static UnityEngine.GameObject s_sdk;
+    static bool s_loggedIn;
+    public static bool IsInitialized { get { return s_sdk != null; } }
+    public static bool IsLoggedIn { get { return IsInitialized && s_loggedIn; } }
     public static string UserId { get; private set; } = "";
     public static string AccessToken { get; private set; } = "";
     public static DateTime AccessTokenExpiresAt { get; private set; }
@@ -37,7 +41,7 @@ public static class FB
     {
         string path = Path.Combine(AppContext.BaseDirectory, "stubs", "Facebook", "users.json");
         s_users = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
-        IsInitialized = true;
+        s_sdk = new UnityEngine.GameObject("FacebookSDK");
         if (onInitComplete != null) onInitComplete();
     }
 
@@ -49,7 +53,7 @@ public static class FB
         if (!IsInitialized) error = "FB.Init has not been called";
         else if (!s_users.ContainsKey(id)) error = "unknown user " + id;
 
-        IsLoggedIn = error == null;
+        s_loggedIn = error == null;
         UserId = IsLoggedIn ? id : "";
         AccessToken = IsLoggedIn ? "token-" + id : "";
         AccessTokenExpiresAt = IsLoggedIn ? DateTime.UtcNow.AddHours(2) : default(DateTime);

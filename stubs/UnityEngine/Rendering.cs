@@ -111,7 +111,7 @@ namespace UnityEngine
         public string url;
         public Texture2D texture = new Texture2D(100, 100);
         public bool isDone = true;
-        public WWW(string url) { this.url = url; }
+        public WWW(string url) { this.url = url; texture.name = url; }
         public void LoadImageIntoTexture(Texture2D tex) { tex.width = texture.width; tex.height = texture.height; }
     }
 }
