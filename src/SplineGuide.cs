@@ -115,9 +115,8 @@ public class SplineGuide : MonoBehaviour
 			// Segment i starts at current meters + 1 + 30*i/20, so the 20 segments cover about 30
 			// meters ahead. Example: i = 10 starts 16 m ahead.
 			float asd = Singleton<SplineMovement>.Get (). m_meters + 1+30*meters_init;
-			// The end adds another 1 + 30*end fraction onto the start, so segments lengthen and
-			// overlap further ahead.
-			float asd2 = asd + 1+30*meters_end;
+			// The end is where the next segment starts, so the segments join without overlapping.
+			float asd2 = Singleton<SplineMovement>.Get (). m_meters + 1+30*meters_end;
 
 			Singleton<SplineMovement>.Get ().GetTrackMatrix( asd, ref q, ref pos, ref nIndex, ref progress );
 			Singleton<SplineMovement>.Get ().GetTrackMatrix( asd2, ref q2, ref pos2, ref nIndex, ref progress );
