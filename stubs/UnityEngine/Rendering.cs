@@ -91,8 +91,7 @@ namespace UnityEngine
         public static Matrix4x4 matrix = Matrix4x4.identity;
         // What the last DrawTexture call drew, and under which matrix.
         public static Matrix4x4 drawnMatrix;
-        public static Rect drawnRect;
-        public static void DrawTexture(Rect position, Texture image) { drawnMatrix = matrix; drawnRect = position; }
+        public static void DrawTexture(Rect position, Texture image) { drawnMatrix = matrix; }
     }
 
     public class GUIUtility
