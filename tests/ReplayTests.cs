@@ -3,19 +3,24 @@ using Xunit;
 
 public class ReplayTests
 {
-    // Level 10, with 5 free lives, played on the wrong side until the replay screen opens.
-    static void MissUntilReplay(int money)
+    // Level 10, with 5 free lives, unlocked by the saved progress of the nine before it.
+    static void StartLevel10(int money)
     {
         Run.StartSaved(money, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f);
         Run.Type("click button10", "click PlayButton");
+    }
+
+    // Played on the wrong side until the replay screen opens.
+    static void MissUntilReplay(int money)
+    {
+        StartLevel10(money);
         Run.PlayLevel(wrong: i => true);
     }
 
     [Fact]
     public void MissesUseTheFreeLivesThenTheReplayScreenOpens()
     {
-        Run.StartSaved(20, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f, 0.5f);
-        Run.Type("click button10", "click PlayButton");
+        StartLevel10(20);
         Run.PlayLevel(wrong: i => true, untilBall: 1);
         Run.Type("wait 0.1");
         Assert.Contains("LivesText text=\"3\"", Run.Show("Hud"));

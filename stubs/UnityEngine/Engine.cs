@@ -55,7 +55,7 @@ namespace UnityEngine
         {
             for (Transform t = go.transform; t != null; t = t.parent)
                 if (s_loading != null && s_loading.Contains(t.gameObject)) return true;
-            return s_prefabs.ContainsValue(go) || !s_roots.Contains(Root(go));
+            return !s_roots.Contains(Root(go));
         }
         static GameObject Root(GameObject go) { Transform t = go.transform; while (t.parent != null) t = t.parent; return t.gameObject; }
 
@@ -65,7 +65,7 @@ namespace UnityEngine
             MonoBehaviour mb = b as MonoBehaviour;
             if (mb == null || mb.m_destroyed || Loading(b.gameObject)) return;
             if (!mb.m_awoken && b.gameObject.activeInHierarchy) { mb.m_awoken = true; mb.Send("Awake"); }
-            bool live = mb.m_awoken && b.enabled && b.gameObject.activeInHierarchy && !mb.m_destroyed;
+            bool live = mb.m_awoken && b.enabled && b.gameObject.activeInHierarchy;
             if (live == mb.m_live) return;
             mb.m_live = live;
             mb.Send(live ? "OnEnable" : "OnDisable");
