@@ -40,7 +40,11 @@ public static class Program
         string arg = words.Length > 1 ? words[1] : null;
         switch (words[0])
         {
-            case "wait": Engine.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+            case "wait":
+                float seconds;
+                if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) { Console.WriteLine("wait needs a number of seconds"); break; }
+                Engine.RunSeconds(seconds);
+                break;
             case "left": Engine.PressKey(KeyCode.LeftArrow); Engine.Frame(); break;
             case "right": Engine.PressKey(KeyCode.RightArrow); Engine.Frame(); break;
             case "click":

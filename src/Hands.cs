@@ -57,7 +57,7 @@ public class Hands : Singleton<Hands>, IEditorInitialized {
 	    m_handsScaleL [i].StopAnimation ();
 	    m_handsScaleR [i].StopAnimation ();
 	    }
-	   else if (!Singleton<ConfigData>.Get().m_sequencer.m_balls[Singleton<ConfigData>.Get().m_sequencer.GetLastBallIndex() + 1].bRight) {
+	   else if (Singleton<ConfigData>.Get().m_sequencer.m_balls[Singleton<ConfigData>.Get().m_sequencer.GetLastBallIndex() + 1].bRight) {
 	    m_handsScaleR [i].Animate (-0.1f, 0.4f, 0.5f);
 	    m_handsScaleL [i].StopAnimation ();
 				}

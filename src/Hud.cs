@@ -111,8 +111,12 @@ public class Hud : Singleton<Hud>, IEditorInitialized
 						m_progress.fillAmount = m_fProgress;
 				}
 
-				// Gold is only refreshed in the menu state, so in-game spending shows after
-				// returning to the menu.
+				if ( m_gold != Singleton<SaveData>.Get().m_money )
+				{
+					m_gold = Singleton<SaveData>.Get().m_money;
+					m_textGold.text = "" + m_gold;
+				}
+
 				if ( m_points !=  Singleton<SaveData>.Get().m_levelPoints )
 				{
 					m_textPoints.text = "" +  Singleton<SaveData>.Get().m_levelPoints;

@@ -10,6 +10,15 @@ public class PlayTests
         Run.Start(prefs);
         Run.Type("click button1", "click PlayButton", "wait 1");
         Assert.Contains("HandRight", Run.Show("InGame"));
+        Hands hands = Singleton<Hands>.Get();
+        Assert.NotEqual(Run.Sequencer.m_balls[1].bRight, Run.Sequencer.m_balls[2].bRight);
+        for (int ball = 1; ball <= 2; ball++)
+        {
+            Run.PlayLevel(untilBall: ball - 1);
+            Run.Type("wait 0.02");
+            bool right = Run.Sequencer.m_balls[ball].bRight;
+            Assert.True(hands.m_handsScaleR[0].m_bAnimated == right && hands.m_handsScaleL[0].m_bAnimated == !right, "ball " + ball);
+        }
         Assert.Contains("BallPrefab(Clone) sprite=ball", Run.Show("InGame"));
         Run.PlayLevel(untilBall: 3);
         Assert.Contains("HitOk(Clone) sprite=hitOk", Run.Show("InGame"));

@@ -44,6 +44,8 @@ public class ReplayTests
         Assert.Null(Engine.Find("Replay"));
         Assert.False(Run.Sequencer.m_bPausedGame);
         Assert.Equal(13, Singleton<SaveData>.Get().m_money);
+        Run.Type("wait 0.02");
+        Assert.Contains("GoldText text=\"13\"", Run.Show("Hud"));
         Run.PlayLevel(wrong: i => true);
         Run.Type("wait 1.1");
         Assert.Contains("RedoPrice text=\"15\"", Run.Show("Replay"));
