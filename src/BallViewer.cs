@@ -56,7 +56,7 @@ public class BallViewer : MonoBehaviour
 		m_HitOkPool = new LimitedPool<ILimitedPoolObj>();
 		m_HitWrongPool = new LimitedPool<ILimitedPoolObj>();
 
-		m_ballsActiveIndex = 0;
+		m_ballsActiveIndex = -1;
 		
 		m_activeBalls = new GameObject[MAX_BALLS];
 
@@ -91,7 +91,7 @@ public class BallViewer : MonoBehaviour
 
 	void OnDisable()
 	{
-		m_ballsActiveIndex = 0;
+		m_ballsActiveIndex = -1;
 		Singleton<ConfigData>.Get().m_sequencer.OnBallHit -=new Sequencer.OnBallHitDelegate(OnBallHit2);
 		QuitActiveBalls();
 	}
@@ -134,14 +134,17 @@ public class BallViewer : MonoBehaviour
     void Update()
     {
         // Balls become active in order once they are six seconds ahead of game time; the loop
-        // stops at the first ball that is not due yet or when the pool is empty, so no ball is
-        // skipped.
+        // stops at the first ball that is not due yet or when the pool is empty, so no ball still
+        // to play is skipped.
         for (int i = m_ballsActiveIndex + 1; i <Singleton<ConfigData>.Get().m_sequencer.m_balls.Count; ++i)
 		{
             if(Singleton<ConfigData>.Get().m_sequencer.m_balls[i].fTimeToPlay <= Singleton<ConfigData>.Get().m_sequencer.m_fGameTime + 6 
 				&& m_ballsPool.Count > 0)
 			{
                 m_ballsActiveIndex = i;
+                // A ball already judged by an early tap is not shown.
+                if (i <= Singleton<ConfigData>.Get().m_sequencer.GetLastBallIndex())
+                    continue;
                 m_activeBalls[i] = m_ballsPool.Pop();
                 m_activeBalls[i].GetComponent<BallComponent>().m_ball = Singleton<ConfigData>.Get().m_sequencer.m_balls[i];
                 m_activeBalls[i].SetActive(true);
@@ -193,7 +196,7 @@ public class BallViewer : MonoBehaviour
 		// Remaining time to the last ball, as distance scaled by 1/950 and capped at 1, slows the
 		// game clock as the sequence ends.
 		float fTimeToFinishSequence = 
-			Singleton<ConfigData>.Get().m_sequencer.m_balls[Singleton<ConfigData>.Get().m_sequencer.GetLastBallIndex()].fTimeToPlay - 
+			Singleton<ConfigData>.Get().m_sequencer.m_balls[Math.Max(0, Singleton<ConfigData>.Get().m_sequencer.GetLastBallIndex())].fTimeToPlay - 
 			Singleton<ConfigData>.Get().m_sequencer.m_fGameTime;
 		fTimeToFinishSequence*=Singleton<ConfigData>.Get().m_levelsConf[Singleton<SaveData>.Get().m_selectedLevel].unitsPerSecond;
 		fTimeToFinishSequence = Mathf.Min(1,fTimeToFinishSequence/950) ;
@@ -254,7 +257,8 @@ public class BallViewer : MonoBehaviour
 						Singleton<SaveData>.Get().m_levelPoints += (int)(fPoints*10);
 
 					Singleton<Hands>.Get().SetHit(Singleton<ConfigData>.Get().m_sequencer.m_balls[ballIndex].bRight);
-					t_ball.Init(this, bOk, m_activeBalls[ballIndex].transform.position, fPoints);
+					// A ball judged before it came into view has its effect where the player pressed.
+					t_ball.Init(this, bOk, m_activeBalls[ballIndex] != null ? m_activeBalls[ballIndex].transform.position : (Vector3)HitPosition(), fPoints);
 				}
 				catch(Exception e)
 				{
@@ -265,8 +269,7 @@ public class BallViewer : MonoBehaviour
 			}
 		}
 
-		// Index 0 is never released here; it is also never spawned by Update.
-		if (ballIndex > 0)
+		if (ballIndex >= 0)
 		{
 			QuitActiveBall(ballIndex);
 		}
@@ -286,8 +289,8 @@ public class BallViewer : MonoBehaviour
 
     public void QuitActiveBalls()
     {
-        // Only slots after m_ballsActiveIndex are released; OnDisable resets that index to 0
-        // first, so everything from slot 1 up is cleared.
+        // Only slots after m_ballsActiveIndex are released; OnDisable resets that index to -1
+        // first, so every slot is cleared.
         for (int i = m_ballsActiveIndex + 1; i < Singleton<ConfigData>.Get().m_sequencer.m_balls.Count; ++i)
         {
             QuitActiveBall(i);

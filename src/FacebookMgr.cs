@@ -142,15 +142,19 @@ public class FacebookMgr : MonoBehaviour
     private IEnumerator DownloadProfileTexture(string fbId)
     {
         WWW url = new WWW("https://graph.facebook.com/" + fbId + "/picture?width=100&height=100");
-		// This texture is filled and then discarded; url.texture is the one that gets stored.
+		// The picture is loaded into this texture, which is the one that gets stored.
 		Texture2D textFb2 = new Texture2D(50, 50,TextureFormat.ARGB32,false);
         yield return url;
-        url.LoadImageIntoTexture(textFb2);
-        
-        m_idsTexture[fbId] = url.texture;
+        // A failed download is not stored, so the next refresh tries it again.
+        bool bOk = url.error == null;
+        if (bOk)
+        {
+            url.LoadImageIntoTexture(textFb2);
+            m_idsTexture[fbId] = textFb2;
+        }
+        url.Dispose();
 
-        // Sets a success result even when the download failed.
-        m_synch.SetResults(true);
+        m_synch.SetResults(bOk);
     }
 
 	public static bool DeserializeFriendsListResponse(string result, Dictionary<string,string> idsNames)

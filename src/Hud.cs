@@ -54,6 +54,7 @@ public class Hud : Singleton<Hud>, IEditorInitialized
 		m_gold = -1;
 		m_lifes = -1;
 		m_fProgress = -1;
+		m_points = -1;
 		InitializeSingleton();
 	}
 

@@ -25,8 +25,8 @@ public class MenuPath : MonoBehaviour, IEditorInitialized {
             m_splinePath.AddNewControlPoint(m_buttonsParent.transform.GetChild(i).transform.localPosition);
 
         // Mirrors the second-to-last point around the last one to add an extra end control point
-        // (last + (prev - last)).
-        m_splinePath.AddNewControlPoint(m_splinePath.GetControlPointPos(m_splinePath.GetSize() - 1) + m_splinePath.GetControlPointPos(m_splinePath.GetSize() - 2) - m_splinePath.GetControlPointPos(m_splinePath.GetSize() - 1));
+        // (last + (last - prev)).
+        m_splinePath.AddNewControlPoint(m_splinePath.GetControlPointPos(m_splinePath.GetSize() - 1) + m_splinePath.GetControlPointPos(m_splinePath.GetSize() - 1) - m_splinePath.GetControlPointPos(m_splinePath.GetSize() - 2));
         // Mirrors point 1 around point 0, but this phantom point is appended at the end of the
         // list, not inserted at the start.
         m_splinePath.AddNewControlPoint(m_splinePath.GetControlPointPos(0) + m_splinePath.GetControlPointPos(0) - m_splinePath.GetControlPointPos(1));
@@ -85,9 +85,9 @@ public class MenuPath : MonoBehaviour, IEditorInitialized {
 
         for (int i = 0; i < m_nGraphicalPoints; i++) {
 
-            // The first point uses a forward difference and the others a central one; m_points[i +
-            // 1] is read for the last sample too.
-            Vector3 tangent = m_points[i + 1] - ((i == 0) ? m_points[i] : m_points[i - 1]);
+            // The first point uses a forward difference, the last a backward one and the others a
+            // central one.
+            Vector3 tangent = ((i == m_nGraphicalPoints - 1) ? m_points[i] : m_points[i + 1]) - ((i == 0) ? m_points[i] : m_points[i - 1]);
             // Crossing with +Z gives an in-plane perpendicular; each strip edge is 10 units from
             // the center line.
             Vector3 normal = Vector3.Cross(tangent.normalized, Vector3.forward );

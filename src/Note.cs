@@ -100,6 +100,7 @@ public class Note : MonoBehaviour
         }
 
         transform.localPosition = m_position;
+        transform.localScale = m_scale;
         m_rotation.Set(0.0f, 0.0f, m_fAngle * 2.0f * 360.0f);
         transform.eulerAngles = m_rotation;
 

@@ -367,8 +367,9 @@ public class OnlineMgr : Singleton<OnlineMgr>, IEditorInitialized
                     }
                     bool resultOk = synch.ReturnedValue();
                     EnqueAsFirstAction(s_onlineAction.e_action.GETSCORE);
-                    // Always reported as success, so a failed picture download is never retried,
-                    // and GETSCORE is still queued first.
+                    // Always reported as success, so the action is not retried at once (a failed
+                    // picture is downloaded again on the next refresh), and GETSCORE is still
+                    // queued first.
                     ActionEnded(action, true);
                 }
                 break;

@@ -47,12 +47,12 @@ public class ParseMgr
         // Results are set from Parse task continuations, which may run off the main thread; the
         // 15-second timeout is checked when IsReturned is polled.
         m_synch.ResetResults(15, 1);
-        // With a user already logged in, the result is set here and the call that arrives later is
-        // discarded, because only one result is expected.
+        // With a user already logged in, the result is set here and no second login runs.
         if (ParseUser.CurrentUser != null && ParseUser.CurrentUser.IsAuthenticated)
         {
             m_synchronizeUser(ParseUser.CurrentUser);
             m_synch.SetResults(true);
+            return m_synch;
         }
         ParseFacebookUtils.LogInAsync(UserId, AccessToken, AccessTokenExpiresAt).ContinueWith(t =>
         {
@@ -78,7 +78,8 @@ public class ParseMgr
           .WhereEqualTo("fbid", FB.UserId);
 
         // The user is fetched and then saved before the score is written, and m_synchronizeUser
-        // merges server and local data in between.
+        // merges server and local data in between. A step that fails sets the result and hands on
+        // a canceled task, which skips the steps after it.
         ParseUser.CurrentUser.FetchAsync().ContinueWith(t =>
         {
             if (t.IsFaulted)
@@ -100,7 +101,7 @@ public class ParseMgr
                 return null;
             }
             return query.FirstAsync();
-        }).Unwrap().ContinueWith(t =>
+        }, TaskContinuationOptions.NotOnCanceled).Unwrap().ContinueWith(t =>
         {
             ParseObject scoreObject;
             // A failed FirstAsync, which includes the case where this player has no row yet,
@@ -120,7 +121,7 @@ public class ParseMgr
             
             return scoreObject.SaveAsync();
 
-        }).Unwrap().ContinueWith(t =>
+        }, TaskContinuationOptions.NotOnCanceled).Unwrap().ContinueWith(t =>
         {
             if (t.IsFaulted)
             {
@@ -131,7 +132,7 @@ public class ParseMgr
                 m_synch.SetResults(true);
 
             }
-        });
+        }, TaskContinuationOptions.NotOnCanceled);
         return m_synch;
     }
 
@@ -162,7 +163,7 @@ public class ParseMgr
             {
                 m_synch.SetResults(true);
             }
-        });
+        }, TaskContinuationOptions.NotOnCanceled);
         return m_synch;
     }
 

@@ -189,9 +189,9 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
             {
             }
             else {
-                // Prize bitmasks are merged by OR, and only when local is nonzero; if local is
-                // zero and differs, the cloud value is not copied down.
-                if(m_PrizesDone[i]!=0)
+                // Prize bitmasks are merged by OR when either side has one, so a cloud value is
+                // also copied down onto a zero local one.
+                if(m_PrizesDone[i]!=0 || currentUser.ContainsKey("p" + (i+1)))
                 {
                     if(currentUser.ContainsKey("p" + (i+1)))
                         m_PrizesDone[i] |= currentUser.Get<int>("p" + (i+1));

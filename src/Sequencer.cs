@@ -63,16 +63,15 @@ public class Sequencer : MonoBehaviour
 	{
 		instruments = new byte[16];
 		m_balls = new List<Ball>();
-
-		LoadBalls(level);
-
 		m_lastNote = 0;
 		m_bLastRight = false;
+
+		LoadBalls(level);
 
 		// Starting at minus three seconds gives a lead-in before the first ball at time zero.
 		m_fGameTime = -3.0f;
 		//reset values
-		lastActiveBallIndex = 0;
+		lastActiveBallIndex = -1;
 		m_bPausedTime = false;
 		m_bPausedGame = false;
 

@@ -60,8 +60,8 @@ public class ShopMgr : MonoBehaviour , IEditorInitialized
 	}
 	void OnEnable()
 	{
-		// Throws if no listener has subscribed before the shop is enabled.
-		m_onShopOpen();
+		if (m_onShopOpen != null)
+			m_onShopOpen();
 	}
 	void Update()
 	{

@@ -146,10 +146,11 @@ public class Synth : MonoBehaviour
 	{
         for(int i = 0; i < ball.m_nNotes; i++)
         {
+            // A track that had no sound assigned from its name stays silent.
+            if (!m_instrumentsMap.Contains("" + ball.m_notes[i].nTrack))
+                continue;
 			AudioSource audioSource = m_audioSourceQ.Pop();
 			audioSource.enabled = true;
-            // Throws if the track had no sound assigned from its name, because the map lookup
-            // returns null.
             int instrumentIndex = int.Parse("" + m_instrumentsMap["" + ball.m_notes[i].nTrack]);//parse track number index into an instrument by the name
 
 
@@ -165,7 +166,7 @@ public class Synth : MonoBehaviour
 			int transpose = m_instrumentTranspose[instrumentIndex];
 
 			//HACK for piano
-			if(instrumentIndex == 41)
+			if(instrumentIndex == 10)
 				transpose = -64;
 
 			//Transpose the pitch

@@ -140,6 +140,31 @@ public class OnlineTests
         Assert.Contains(Online.m_actions, a => a.m_action == Action.SETSCORE && a.m_iParam1 == 4 && a.m_fParam2 == 0.5f);
     }
 
+    [Fact]
+    public void EachServerRequestSetsOneResultAndAFailedUserFetchSavesNoScore()
+    {
+        LogIn();
+        int synced = 0;
+        Online.m_parse.m_synchronizeUser += user => synced++;
+        Assert.True(Settle(Online.m_parse.LoginParse(FB.UserId, FB.AccessToken, FB.AccessTokenExpiresAt)));
+        Assert.Equal(1, synced);
+
+        // The server no longer takes the session: fetching the user fails.
+        typeof(ParseUser).GetProperty("IsAuthenticated").SetValue(ParseUser.CurrentUser, false);
+        Assert.False(Settle(Online.m_parse.SyncParseUser()));
+        Assert.False(Settle(Online.m_parse.SetScore(7, 0.5f)));
+        Assert.Empty(ParseObject.GetQuery("l7").WhereEqualTo("fbid", FB.UserId).FindAsync().Result);
+        ParseUser.LogOut();
+    }
+
+    // Waits for a request's result, then a little longer for any late one.
+    static bool Settle(ISynchronizationHelperInfo synch)
+    {
+        while (!synch.IsReturned()) System.Threading.Thread.Sleep(1);
+        System.Threading.Thread.Sleep(100);
+        return synch.ReturnedValue();
+    }
+
     // Asks the server for a level's scores and waits for the answer that the listeners get.
     static Dictionary<string, float> GetScores(int level)
     {

@@ -20,7 +20,7 @@ public class PlayTests
             Assert.True(hands.m_handsScaleR[0].m_bAnimated == right && hands.m_handsScaleL[0].m_bAnimated == !right, "ball " + ball);
         }
         Assert.Contains("BallPrefab(Clone) sprite=ball", Run.Show("InGame"));
-        Run.PlayLevel(untilBall: 3);
+        Run.PlayLevel(untilBall: 2);
         Assert.Contains("HitOk(Clone) sprite=hitOk", Run.Show("InGame"));
         Assert.Contains("Points text=\"10\"", Run.Show("InGame"));
         Run.Type("wait 0.1");
@@ -71,22 +71,22 @@ public class PlayRulesTests
         Sequencer seq = StartLevel1();
         var hits = new System.Collections.Generic.List<string>();
         seq.OnBallHit += (index, ok) => hits.Add(index + ":" + ok);
-        Ball next = seq.m_balls[1];
+        Ball next = seq.m_balls[0];
 
         Run.Type(next.bRight ? "left" : "right");
         Run.Type(next.bRight ? "right" : "left");
         Assert.Equal(Ball.e_State.HIT_OK, next.m_state);
-        Assert.Equal(1, seq.GetLastBallIndex());
+        Assert.Equal(0, seq.GetLastBallIndex());
 
-        seq.m_fGameTime = seq.m_balls[2].fTimeToPlay - 8;
-        Run.Type(seq.m_balls[2].bRight ? "right" : "left");
-        Assert.Equal(1, seq.GetLastBallIndex());
+        seq.m_fGameTime = seq.m_balls[1].fTimeToPlay - 8;
+        Run.Type(seq.m_balls[1].bRight ? "right" : "left");
+        Assert.Equal(0, seq.GetLastBallIndex());
 
-        seq.m_fGameTime = seq.m_balls[2].fTimeToPlay;
+        seq.m_fGameTime = seq.m_balls[1].fTimeToPlay;
         Run.Type("wait 0.02");
-        Assert.Equal(Ball.e_State.HIT_ERROR, seq.m_balls[2].m_state);
-        string wrong = next.bRight ? "-2:False" : "-1:False", early = seq.m_balls[2].bRight ? "-1:False" : "-2:False";
-        Assert.Equal(new[] { wrong, "1:True", early, "2:False" }, hits);
+        Assert.Equal(Ball.e_State.HIT_ERROR, seq.m_balls[1].m_state);
+        string wrong = next.bRight ? "-2:False" : "-1:False", early = seq.m_balls[1].bRight ? "-1:False" : "-2:False";
+        Assert.Equal(new[] { wrong, "0:True", early, "1:False" }, hits);
         Assert.Equal(3, Singleton<SaveData>.Get().m_freeRedos);
         Assert.Equal(10, Singleton<SaveData>.Get().m_levelPoints);
         Assert.Contains("HitWrong(Clone) sprite=hitWrong", Run.Show("InGame"));

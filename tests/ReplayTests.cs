@@ -21,7 +21,7 @@ public class ReplayTests
     public void MissesUseTheFreeLivesThenTheReplayScreenOpens()
     {
         StartLevel10(20);
-        Run.PlayLevel(wrong: i => true, untilBall: 1);
+        Run.PlayLevel(wrong: i => true, untilBall: 0);
         Run.Type("wait 0.1");
         Assert.Contains("LivesText text=\"3\"", Run.Show("Hud"));
         Run.PlayLevel(wrong: i => true);

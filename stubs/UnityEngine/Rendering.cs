@@ -110,7 +110,9 @@ namespace UnityEngine
         public string url;
         public Texture2D texture = new Texture2D(100, 100);
         public bool isDone = true;
+        public string error; // no network, no failure: null
         public WWW(string url) { this.url = url; texture.name = url; }
-        public void LoadImageIntoTexture(Texture2D tex) { tex.width = texture.width; tex.height = texture.height; }
+        public void LoadImageIntoTexture(Texture2D tex) { tex.width = texture.width; tex.height = texture.height; tex.name = texture.name; }
+        public void Dispose() { }
     }
 }
