@@ -92,7 +92,7 @@ public class BallViewer : MonoBehaviour
 	void OnDisable()
 	{
 		m_ballsActiveIndex = -1;
-		Singleton<ConfigData>.Get().m_sequencer.OnBallHit -=new Sequencer.OnBallHitDelegate(OnBallHit2);
+		Singleton<ConfigData>.Get().m_sequencer.OnBallHit -=new Sequencer.OnBallHitDelegate(OnBallHit);
 		QuitActiveBalls();
 	}
 
@@ -103,7 +103,7 @@ public class BallViewer : MonoBehaviour
 		// Hit distance is seven seconds of ball travel at the level speed.
 		m_fDistanceHit = 7f*Singleton<ConfigData>.Get().m_levelsConf[Singleton<SaveData>.Get().m_selectedLevel].unitsPerSecond;
 		
-		Singleton<ConfigData>.Get().m_sequencer.OnBallHit +=new Sequencer.OnBallHitDelegate(OnBallHit2);
+		Singleton<ConfigData>.Get().m_sequencer.OnBallHit +=new Sequencer.OnBallHitDelegate(OnBallHit);
 		m_fLastHitTime = -1;
 		Singleton<SaveData>.Get().m_levelPoints = 0;
 	}
@@ -191,7 +191,7 @@ public class BallViewer : MonoBehaviour
         return position;
     }
     
-	public void OnBallHit2(int ballIndex, bool bOk)
+	public void OnBallHit(int ballIndex, bool bOk)
 	{
 		// Remaining time to the last ball, as distance scaled by 1/950 and capped at 1, slows the
 		// game clock as the sequence ends.
@@ -232,19 +232,19 @@ public class BallViewer : MonoBehaviour
         }
 
 		// Pop can give null when a pool is empty, and then no effect is shown.
-		Hit t_ball=  bOk?  m_HitOkPool.Pop() as Hit : m_HitWrongPool.Pop() as Hit;
-		if (t_ball != null)
+		Hit hit=  bOk?  m_HitOkPool.Pop() as Hit : m_HitWrongPool.Pop() as Hit;
+		if (hit != null)
 		{
 
 			// Negative indices mean a press with no ball; the effect goes where the player
 			// pressed.
 			if(ballIndex == -2)
 			{
-                t_ball.Init(this, bOk, HitPosition(), 0);
+                hit.Init(this, bOk, HitPosition(), 0);
             }
             else if(ballIndex == -1)
 			{
-                t_ball.Init(this, bOk, HitPosition(), 0);
+                hit.Init(this, bOk, HitPosition(), 0);
 
             }
             else
@@ -258,7 +258,7 @@ public class BallViewer : MonoBehaviour
 
 					Singleton<Hands>.Get().SetHit(Singleton<ConfigData>.Get().m_sequencer.m_balls[ballIndex].bRight);
 					// A ball judged before it came into view has its effect where the player pressed.
-					t_ball.Init(this, bOk, m_activeBalls[ballIndex] != null ? m_activeBalls[ballIndex].transform.position : (Vector3)HitPosition(), fPoints);
+					hit.Init(this, bOk, m_activeBalls[ballIndex] != null ? m_activeBalls[ballIndex].transform.position : (Vector3)HitPosition(), fPoints);
 				}
 				catch(Exception e)
 				{

@@ -143,14 +143,14 @@ public class FacebookMgr : MonoBehaviour
     {
         WWW url = new WWW("https://graph.facebook.com/" + fbId + "/picture?width=100&height=100");
 		// The picture is loaded into this texture, which is the one that gets stored.
-		Texture2D textFb2 = new Texture2D(50, 50,TextureFormat.ARGB32,false);
+		Texture2D textFb = new Texture2D(50, 50,TextureFormat.ARGB32,false);
         yield return url;
         // A failed download is not stored, so the next refresh tries it again.
         bool bOk = url.error == null;
         if (bOk)
         {
-            url.LoadImageIntoTexture(textFb2);
-            m_idsTexture[fbId] = textFb2;
+            url.LoadImageIntoTexture(textFb);
+            m_idsTexture[fbId] = textFb;
         }
         url.Dispose();
 

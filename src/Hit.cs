@@ -65,15 +65,15 @@ public class Hit : MonoBehaviour , ILimitedPoolObj {
 	
 	}
 
-	public void Init(BallViewer _ballViewer, bool _bHitOk, Vector3 _m_position, float m_fPoints )
+	public void Init(BallViewer _ballViewer, bool _bHitOk, Vector3 _position, float _fPoints )
 	{
 		bHitOk = _bHitOk;
-		m_position =_m_position;
+		m_position =_position;
 		gameObject.SetActive(true);
 		bInit = true;
 		m_bActive = true;
 		if(m_textMesh!=null)
-            m_textMesh.text = string.Empty + ((int)(m_fPoints * 10));
+            m_textMesh.text = string.Empty + ((int)(_fPoints * 10));
 		m_fActiveTime = 0;
 		transform.position = m_position;
 

@@ -109,17 +109,17 @@ public class SplineGuide : MonoBehaviour
 			Vector3 pos = new Vector3();
 			Vector3 pos2 = new Vector3();
 
-			float meters_init = i / (float)POINTS;
-			float meters_end = (i+1)/(float)POINTS;
+			float fInitProgress = i / (float)POINTS;
+			float fEndProgress = (i+1)/(float)POINTS;
 
 			// Segment i starts at current meters + 1 + 30*i/20, so the 20 segments cover about 30
 			// meters ahead. Example: i = 10 starts 16 m ahead.
-			float asd = Singleton<SplineMovement>.Get (). m_meters + 1+30*meters_init;
+			float fMetersInit = Singleton<SplineMovement>.Get (). m_meters + 1+30*fInitProgress;
 			// The end is where the next segment starts, so the segments join without overlapping.
-			float asd2 = Singleton<SplineMovement>.Get (). m_meters + 1+30*meters_end;
+			float fMetersEnd = Singleton<SplineMovement>.Get (). m_meters + 1+30*fEndProgress;
 
-			Singleton<SplineMovement>.Get ().GetTrackMatrix( asd, ref q, ref pos, ref nIndex, ref progress );
-			Singleton<SplineMovement>.Get ().GetTrackMatrix( asd2, ref q2, ref pos2, ref nIndex, ref progress );
+			Singleton<SplineMovement>.Get ().GetTrackMatrix( fMetersInit, ref q, ref pos, ref nIndex, ref progress );
+			Singleton<SplineMovement>.Get ().GetTrackMatrix( fMetersEnd, ref q2, ref pos2, ref nIndex, ref progress );
 
 			AddPointToMesh( vertices, triangles , pos , pos2, q, q2 , i );
 		}

@@ -63,20 +63,20 @@ public class SplineNode : MonoBehaviour
 
 		// Half-height of the box is 0.2 and half-width is 3, so each segment is 6 units wide and
 		// 0.4 units high.
-		float fArmy = 0.2f;
+		float fHalfHeight = 0.2f;
 		float fMargin = 3f;
 
 
 		//get closer points
-		Vector3 v3P1_0 = new	Vector3(0,-fArmy,0) + (-v3sP1)*fMargin;
-		Vector3 v3P1_1 = new	Vector3(0,fArmy,0) + (-v3sP1)*fMargin;
-		Vector3 v3P1_2 = new	Vector3(0,fArmy,0) + (v3sP1)*fMargin;
-		Vector3 v3P1_3 = new 	Vector3(0,-fArmy,0) + (v3sP1)*fMargin;
+		Vector3 v3P1_0 = new	Vector3(0,-fHalfHeight,0) + (-v3sP1)*fMargin;
+		Vector3 v3P1_1 = new	Vector3(0,fHalfHeight,0) + (-v3sP1)*fMargin;
+		Vector3 v3P1_2 = new	Vector3(0,fHalfHeight,0) + (v3sP1)*fMargin;
+		Vector3 v3P1_3 = new 	Vector3(0,-fHalfHeight,0) + (v3sP1)*fMargin;
 		//get further points
-		Vector3 v3P2_0 = new 	Vector3(0,-fArmy,0) + (-v3sP2)*fMargin;
-		Vector3 v3P2_1 = new 	Vector3(0,fArmy,0) + (-v3sP2)*fMargin;
-		Vector3 v3P2_2 = new 	Vector3(0,fArmy,0) + (v3sP2)*fMargin;
-		Vector3 v3P2_3 = new 	Vector3(0,-fArmy,0) + (v3sP2)*fMargin;
+		Vector3 v3P2_0 = new 	Vector3(0,-fHalfHeight,0) + (-v3sP2)*fMargin;
+		Vector3 v3P2_1 = new 	Vector3(0,fHalfHeight,0) + (-v3sP2)*fMargin;
+		Vector3 v3P2_2 = new 	Vector3(0,fHalfHeight,0) + (v3sP2)*fMargin;
+		Vector3 v3P2_3 = new 	Vector3(0,-fHalfHeight,0) + (v3sP2)*fMargin;
 
 		//create set of 8 points
 		Vector3 [] v3aPoints = new Vector3[8] {

@@ -193,12 +193,12 @@ public class TestLaunch: MonoBehaviour
     {
         // Friends data lists two entries while paging and total_count describe more, so the parser
         // must ignore those extra fields.
-        string a = "{\n    \"id\": \"10000000000000001\", \n    \"first_name\": \"Martin\", \n    \"friends\": {\n      \"data\": [\n          {\n        \"first_name\": \"Oscar\", \n        \"id\": \"10000000000000002\"\n          }, \n          {\n        \"first_name\": \"Hugo\", \n        \"id\": \"10000000000000003\"\n          }\n          ], \n      \"paging\": {\n        \"next\": \"https://graph.facebook.com/v2.3/10000000000000001/friends?limit=100&fields=first_name,id&offset=100&__after_id=enc_PLACEHOLDER_CURSOR\"\n      },\n      \"summary\": {\n        \"total_count\": 199\n      }\n    }\n    }";
+        string response = "{\n    \"id\": \"10000000000000001\", \n    \"first_name\": \"Martin\", \n    \"friends\": {\n      \"data\": [\n          {\n        \"first_name\": \"Oscar\", \n        \"id\": \"10000000000000002\"\n          }, \n          {\n        \"first_name\": \"Hugo\", \n        \"id\": \"10000000000000003\"\n          }\n          ], \n      \"paging\": {\n        \"next\": \"https://graph.facebook.com/v2.3/10000000000000001/friends?limit=100&fields=first_name,id&offset=100&__after_id=enc_PLACEHOLDER_CURSOR\"\n      },\n      \"summary\": {\n        \"total_count\": 199\n      }\n    }\n    }";
 
         Dictionary <string, string> output = new Dictionary<string, string>();
         
         Debug.Log(" CheckFacebookParser");
-        bool bRes = FacebookMgr.DeserializeFriendsListResponse(a, output);
+        bool bRes = FacebookMgr.DeserializeFriendsListResponse(response, output);
 
         Debug.Log(" b res es : " + bRes);
 

@@ -140,7 +140,7 @@ public class PlayRulesTests
         seq.m_fGameTime = 1 + gap + seq.m_balls[3].fTimeToPlay - seq.m_balls[2].fTimeToPlay + 0.5f;
         Assert.Equal(0.1327f, viewer.GetHitPoints(3), 3);
 
-        viewer.OnBallHit2(-1, false);
+        viewer.OnBallHit(-1, false);
         seq.m_fGameTime += 3;
         Assert.Equal(1f, viewer.GetHitPoints(4));
     }
