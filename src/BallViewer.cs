@@ -101,7 +101,7 @@ public class BallViewer : MonoBehaviour
 	{
 		m_ingame = gameObject;
 		// Hit distance is seven seconds of ball travel at the level speed.
-		m_fDistanceHit = 7f*Singleton<ConfigData>.Get().m_levelsConf[Singleton<SaveData>.Get().m_selectedLevel].unitsPerSecond;
+		m_fDistanceHit = ConfigData.TIME_DISTANCE_HIT*Singleton<ConfigData>.Get().m_levelsConf[Singleton<SaveData>.Get().m_selectedLevel].unitsPerSecond;
 		
 		Singleton<ConfigData>.Get().m_sequencer.OnBallHit +=new Sequencer.OnBallHitDelegate(OnBallHit);
 		m_fLastHitTime = -1;

@@ -29,7 +29,7 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
 	public int m_freeRedos;
 
     [NonSerialized]
-    public int[] m_PrizesDone = new int[32];
+    public int[] m_PrizesDone = new int[ConfigData.NLEVELS];
 
 
 	private float[] m_fProgressionLevels;
@@ -46,7 +46,7 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
 
     void Awake()
     {
-		m_fProgressionLevels = new float[32];
+		m_fProgressionLevels = new float[ConfigData.NLEVELS];
         // Load must run before singleton registration and the sync hook, so any early sync merges
         // against the saved local values.
         Load();
@@ -116,7 +116,7 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
 	/// </summary>
 	private void ReacalculateLastUnlockedLevel()
 	{
-		for(int i = 0; i < 32; i++ )
+		for(int i = 0; i < ConfigData.NLEVELS; i++ )
 		{
 			if(m_fProgressionLevels[i] == 0)
 			{
@@ -125,18 +125,18 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
 			}
 		}
 
-		m_lastUnlockedLevel = 31;
+		m_lastUnlockedLevel = ConfigData.NLEVELS - 1;
 	}
 
 	public int GetLastUnlockedLevel()
 	{
 		// Clamps to the last index of the 29 playable levels.
-		return Mathf.Min(28, m_lastUnlockedLevel);
+		return Mathf.Min(MAX_LEVELS - 1, m_lastUnlockedLevel);
 	}
 
 	public void Save()
 	{
-		for(int i = 0; i < 32; i++ )
+		for(int i = 0; i < ConfigData.NLEVELS; i++ )
         {
 			PlayerPrefs.SetFloat("progress" + i, m_fProgressionLevels[i]);
             PlayerPrefs.SetInt("prize" + i, m_PrizesDone[i]);
@@ -150,7 +150,7 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
 
     public void Load()
     {
-		for(int i = 0; i < 32; i++ )
+		for(int i = 0; i < ConfigData.NLEVELS; i++ )
         {
 			m_fProgressionLevels[i] = PlayerPrefs.GetFloat("progress" + i);
             m_PrizesDone[i] = PlayerPrefs.GetInt("prize" + i);
@@ -164,7 +164,7 @@ public class SaveData : Singleton<SaveData>, IEditorInitialized {
 
     public void SynchUser(ParseUser currentUser)
     {
-		for(int i = 0; i < 32; i++ )
+		for(int i = 0; i < ConfigData.NLEVELS; i++ )
         {
 			// Stops at the first level that neither side has played, so unplayed trailing levels
 			// are never written.

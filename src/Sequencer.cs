@@ -162,7 +162,7 @@ public class Sequencer : MonoBehaviour
 
 			// Only taps within seven seconds before the ball are judged; earlier ones count as a
 			// miss without consuming the ball.
-			if(fDiff < 7.0f)
+			if(fDiff < ConfigData.TIME_DISTANCE_HIT)
 			{
 				//good hit
 				if((bRightInput &&  m_balls[nextIndex].bRight) ||			// right hit 						
@@ -177,7 +177,7 @@ public class Sequencer : MonoBehaviour
 						// Peaks at 1 when the tap is 3.5 s early and falls to 0 at 0 s or 7 s;
 						// fDiff 1.75 gives |(1.75-3.5)/3.5| = 0.5, so 1-0.5 = 0.5 and 0.5^4 =
 						// 0.0625.
-						float progression = Mathf.Abs((fDiff-(7.0f/2))/(7.0f/2));
+						float progression = Mathf.Abs((fDiff-(ConfigData.TIME_DISTANCE_HIT/2))/(ConfigData.TIME_DISTANCE_HIT/2));
 						progression = 1-progression;
 						progression = progression*progression*progression*progression;
 						m_fNotesProgression += progression;

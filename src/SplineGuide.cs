@@ -41,7 +41,7 @@ public class SplineGuide : MonoBehaviour
 		Vector3 p2_3 = new Vector3(0.0f,-widthOffset,0) + (vPointDir2)*widthRailOffset;
 
 		Vector3[] pArray = new Vector3[]{ p_0 + pInit, p_1 + pInit, p_2 + pInit, p_3 + pInit, p2_0 + PEnd, p2_1 + PEnd,p2_2+PEnd,p2_3+PEnd };
-		for (int i = 0; i < 8; ++i )
+		for (int i = 0; i < VERTICES; ++i )
 		{
 			// Vertices are made local to this object and lowered half a unit below the track.
 			vertices[i + iVertexInitIndex] = pArray[i] - transform.position + Vector3.up*-0.5f;

@@ -133,7 +133,7 @@ public class TestLaunch: MonoBehaviour
     {
         Debug.Log("RESSET USER");
         // Clears the "l" and "p" keys for indices 0 to 31.
-        for (int i = 0; i < 32; i++)
+        for (int i = 0; i < ConfigData.NLEVELS; i++)
         {
             if (currentUser.ContainsKey("l" + i))
             {
