@@ -258,7 +258,6 @@ public class FinishMgr : MonoBehaviour, IEditorInitialized
                 m_fStateTime += Time.deltaTime;
                 if (m_fStateTime > 0.5f)
                 {
-                    m_state = e_STATE.POINTS_SUM;
                     m_state = e_STATE.POST_ROULETTE;
                     m_fStateTime = 0;
                 }

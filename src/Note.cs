@@ -116,7 +116,7 @@ public class Note : MonoBehaviour
             color.b = m_Color.b;
             // From 85% to 100% of life, alpha lerps from the fade-in value down to 0; 0.15 is the
             // length of that window.
-            color.a = Mathf.Lerp(m_Color.a, 0.0f, (m_fNormalizedTime - 0.85f) / 0.14999998f);
+            color.a = Mathf.Lerp(m_Color.a, 0.0f, (m_fNormalizedTime - 0.85f) / (1.0f - 0.85f));
             m_spriteRenderer.color = color;
         }
         else

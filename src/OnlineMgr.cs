@@ -318,9 +318,7 @@ public class OnlineMgr : Singleton<OnlineMgr>, IEditorInitialized
                     // Runs even when the friend list fetch failed, so pictures and then scores
                     // (queued by DOWNLOAD_FB_PICTURES) follow every refresh.
                     EnqueAsFirstAction(s_onlineAction.e_action.DOWNLOAD_FB_PICTURES);
-                {
                     ActionEnded(action, resultOk);
-                }
                 }
                 break;
 

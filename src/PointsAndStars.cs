@@ -13,13 +13,11 @@ public class PointsAndStars : MonoBehaviour, IEditorInitialized {
   {
    if (m_stars [i].gameObject.activeSelf) {
     m_stars [i].GetComponent<ScaleAnimation> ().m_maxAnimationTime = 1.5f;    
-    // NaN arguments are passed to all three parameters for every star; the shown code only sets
-    // the duration to 1.5 s before the call.
-    m_stars [i].GetComponent<ScaleAnimation> ().Animate (float.NaN, float.NaN, float.NaN);    
+    m_stars [i].GetComponent<ScaleAnimation> ().Animate ();    
    }
   }
   m_pointsText.GetComponent<ScaleAnimation>().m_maxAnimationTime = 1.5f;
-  m_pointsText.GetComponent<ScaleAnimation>().Animate(float.NaN, float.NaN, float.NaN);    
+  m_pointsText.GetComponent<ScaleAnimation>().Animate();    
  }
 
  public void SetInfo(int nStars, int nPoints)

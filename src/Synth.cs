@@ -170,7 +170,7 @@ public class Synth : MonoBehaviour
 				transpose = -64;
 
 			//Transpose the pitch
-            audioSource.pitch = audioSource.pitch = Mathf.Pow(2, ((float)ball.m_notes[i].midiEvent.parameter1 + transpose) / 12.0f);
+            audioSource.pitch = Mathf.Pow(2, ((float)ball.m_notes[i].midiEvent.parameter1 + transpose) / 12.0f);
 			audioSource.loop = false;
 			audioSource.clip = clip_start[instrumentIndex];
 			audioSource.Play();
