@@ -36,12 +36,12 @@ public class NotesLauncher : MonoBehaviour
             SpriteRenderer renderer = note.AddComponent<SpriteRenderer>();
             // Sprites are assigned round-robin, so 40 notes use each of the 8 sprites 5 times.
             renderer.sprite = Resources.Load<Sprite>(m_spritesToLoad[i % m_spritesToLoad.Length]);
-            Note tmp = note.AddComponent<Note>();
-            tmp.enabled = false;
+            Note noteComponent = note.AddComponent<Note>();
+            noteComponent.enabled = false;
 
             note.SetActive(false);
             note.transform.SetParent(transform);
-            m_notes.Enqueue(tmp);
+            m_notes.Enqueue(noteComponent);
         }
 
         m_nLaunches = 0;
